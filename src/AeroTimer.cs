@@ -4,7 +4,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows;
 using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Dialogs;
 namespace AeroTimer
 {
     /// <summary>
