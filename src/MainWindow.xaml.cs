@@ -471,7 +471,8 @@ namespace AeroTimer
             textBox_until_ss.Text = d.Second.ToString();
             
             secTimer.Elapsed+=new ElapsedEventHandler(secTimer_Elapsed);
-            stopTimerBtn.Click += new EventHandler<ThumbnailButtonClickedEventArgs>(stopTimerBtn_Click);
+            // In periodic mode the stop button asks first; in every other mode it stops at once.
+            stopTimerBtn.Click += (s, a) => { if (isLoopRemind) confirmStopLoopRemind(s, a); else stopTimerBtn_Click(s, a); };
             resetTimerBtn.Click += new EventHandler<ThumbnailButtonClickedEventArgs>(resetTimerBtn_Click);
         }
 
@@ -515,8 +516,14 @@ namespace AeroTimer
                 }
 
                 // Each field may exceed its usual range. Example: 0 h 90 min 0 s gives 5400 s. A
-                // negative field gives a negative total, which passes the 86400 check.
+                // total of zero or less is refused as a wrongly filled time: the first tick would
+                // show a negative time left.
                 countDown = countDownHour * 60 * 60 + countDownMinute * 60 + countDownSecond;
+                if (countDown <= 0)
+                {
+                    MessageBox.Show("嘿！你肯定填错时间了！仔细检查下~", "错了...");
+                    return;
+                }
 
                 // 86400 s is 24 h. Longer values are rejected because the H:mm:ss display would
                 // wrap around.
@@ -732,9 +739,10 @@ namespace AeroTimer
             // keep their loaded values, and the sound falls back to Ring.wav in the app directory.
             if (File.Exists(appBasePath + "personal.cfg"))
             {
+                StreamReader readPerCfg = null;
                 try
                 {
-                    StreamReader readPerCfg = File.OpenText(appBasePath + "personal.cfg");
+                    readPerCfg = File.OpenText(appBasePath + "personal.cfg");
                     readPerCfg.ReadLine();//定时时间 time
                     string[] countDownTime = readPerCfg.ReadLine().Split(':');
                     textBox_hh.Text = countDownTime[0];
@@ -769,6 +777,7 @@ namespace AeroTimer
                         // A file without the marker reaches null and ends up in the catch.
                         while ((str = readPerCfg.ReadLine()) != "<remTextEnd>")
                         {
+                            if (str == null) throw new EndOfStreamException();
                             remindText += str + System.Environment.NewLine;
                         }
 
@@ -781,6 +790,7 @@ namespace AeroTimer
                 }
                 catch
                 {
+                    if (readPerCfg != null) readPerCfg.Close();
                     soundLoc = appBasePath + "Ring.wav";
                     label_soundName.Content = "已选: " + System.IO.Path.GetFileNameWithoutExtension(soundLoc);
                     appNotifyIcon.BalloonTipTitle = "Aero Timer 出错了...";
