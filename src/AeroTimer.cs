@@ -76,8 +76,8 @@ namespace AeroTimer
                     this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                         (System.Threading.ThreadStart)(delegate
                         {
-                        label_date.Content = DateTime.Now.Date.ToLongDateString() as String;
-                        label_time.Content = DateTime.Now.ToLongTimeString() as String;
+                        label_date.Content = DateTime.Now.Date.ToLongDateString();
+                        label_time.Content = DateTime.Now.ToLongTimeString();
                         }));
                 }));
             newThread.Start();
@@ -97,8 +97,8 @@ namespace AeroTimer
             // then reset to the user's choice, so the alert comes to the front either way.
             this.Topmost = MainWindow.IsTimeUpTopMost;
             
-            label_date.Content = DateTime.Now.Date.ToLongDateString() as String;
-            label_time.Content = DateTime.Now.ToLongTimeString() as String;
+            label_date.Content = DateTime.Now.Date.ToLongDateString();
+            label_time.Content = DateTime.Now.ToLongTimeString();
             aSecTimer.Elapsed += updateTime;
             aSecTimer.Start();
             // An empty note hides the text block and shrinks the window from 330 to 265, moving
