@@ -175,7 +175,7 @@ namespace AeroTimer
 
         private void mediaElement_sound_MediaEnded(object sender, RoutedEventArgs e)
         {
-            mediaElement_sound.Position = new TimeSpan(0);
+            mediaElement_sound.Position = TimeSpan.Zero;
             mediaElement_sound.Play();
         }
     }

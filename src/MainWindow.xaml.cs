@@ -350,7 +350,7 @@ namespace AeroTimer
                 // timer ticks or a stalled thread is corrected. Example: countDown 600, timeUpTime
                 // 400.4 s away gives 600 - 400 = 200, because the integer division drops the
                 // fraction.
-                currentCount = countDown - (int)((timeUpTime.Ticks - System.DateTime.Now.Ticks)/10000000);
+                currentCount = countDown - (int)((timeUpTime.Ticks - System.DateTime.Now.Ticks)/TimeSpan.TicksPerSecond);
                 FlushMemory();
             }
 
@@ -570,7 +570,7 @@ namespace AeroTimer
 
                 // Ticks are 100 ns each, so dividing by 10,000,000 gives whole seconds, with the
                 // fraction truncated.
-                countDown = (int)((timeUpTime.Ticks - System.DateTime.Now.Ticks) / 10000000);
+                countDown = (int)((timeUpTime.Ticks - System.DateTime.Now.Ticks) / TimeSpan.TicksPerSecond);
             }
 
             if (comboBox_alertMethod.SelectedIndex == 1)
