@@ -378,9 +378,7 @@ namespace AeroTimer
                 // why the "after" mode is capped at 86400.
                 this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
-                    System.DateTime dt = new System.DateTime();
-                    dt = dt.AddSeconds(countDown - currentCount);
-                    label_timeLeft.Content = dt.ToString("H:mm:ss");
+                    label_timeLeft.Content = new System.DateTime().AddSeconds(countDown - currentCount).ToString("H:mm:ss");
                     TaskbarManager.Instance.TabbedThumbnail.InvalidateThumbnails();
                 }));
             });
